@@ -457,6 +457,7 @@ namespace paths.Pages
 
             // 上移到上一个
             (_paths[i], _paths[i - 1]) = (_paths[i - 1], _paths[i]);
+            JS.InvokeVoidAsync("render", _paths);
         }
 
         /// <summary>
@@ -472,6 +473,7 @@ namespace paths.Pages
             }
 
             (_paths[i + 1], _paths[i]) = (_paths[i], _paths[i + 1]);
+            JS.InvokeVoidAsync("render", _paths);
         }
 
         /// <summary>

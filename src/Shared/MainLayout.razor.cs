@@ -213,7 +213,7 @@ namespace paths.Shared
             builder.AddMarkupContent(27, "<div class=\"bound\"><span>线条大小：</span><input type=\"text\" value=\"2\"></div>");
 
             builder.OpenElement(28, "ul");
-            RenderDrawOption(builder, 29, DrawOptions.Drag, "drag", "拖动");
+            RenderDrawOption(builder, 29, DrawOptions.none, "drag", "拖动");
             RenderDrawOption(builder, 30, DrawOptions.Arc, "arc", "Arc");
             RenderDrawOption(builder, 31, DrawOptions.Circle, "circle", "Circle");
             RenderDrawOption(builder, 32, DrawOptions.Ellipse, "ellipse", "Ellipse");

@@ -1,0 +1,11 @@
+namespace paths.Models
+{
+    /// <summary>
+    /// 绘制方式
+    /// </summary>
+    public enum RenderType
+    {
+        StrokeAndFill,
+        Fill
+    }
+}
