@@ -155,6 +155,42 @@ namespace paths.Tests
         }
 
         [Fact]
+        public void PickedShapeDragsAndAPressOutsideStartsANewOne()
+        {
+            Draw("Circle", 100, 100, 130, 140);
+            _cut.Find(".element").Click();
+            Press(110, 110);
+            Move(130, 125);
+            AssertPoint(Rendered[0].Points[0], 120, 115);
+            Assert.Equal((70f, 65f), (Rendered[0].BoundaryX, Rendered[0].BoundaryY));
+            Assert.Single(_cut.FindAll(".element"));
+
+            Board.PointerUp(new PointerEventArgs { PointerId = 1 });
+            Press(300, 300);
+            Assert.Equal(2, _cut.FindAll(".element").Count);
+        }
+
+        [Fact]
+        public void ActiveBoxFollowsEachShapeAndTheEditor()
+        {
+            Draw("Ellipse", 100, 100, 130, 140);
+            Draw("Rectangle", 10, 20, 40, 60);
+            Draw("Line", 0, 40, 30, 0);
+            var expected = new[] { (70f, 60f, 60f, 80f), (10f, 20f, 30f, 40f), (0f, 0f, 30f, 40f) };
+            for (var i = 0; i < expected.Length; i++)
+            {
+                _cut.FindAll(".element")[i].Click();
+                var p = Rendered[i];
+                Assert.Equal(expected[i], (p.BoundaryX, p.BoundaryY, p.BoundaryWidth, p.BoundaryHeight));
+            }
+
+            _cut.FindAll(".element")[1].Click();
+            _cut.Find("input[placeholder='宽度']").Change("50");
+            _cut.Find(".foot .btn").Click();
+            Assert.Equal(50f, Rendered[1].BoundaryWidth);
+        }
+
+        [Fact]
         public void BoardSizeAndImageFormsReachTheBoard()
         {
             _cut.FindAll(".top-row-link").Single(l => l.TextContent == "画布大小").Click();
