@@ -190,6 +190,39 @@ namespace paths.Tests
             Assert.Equal(50f, Rendered[1].BoundaryWidth);
         }
 
+        /// <summary>
+        /// 脚本经 setReference 得到的引用调用 ExportSVG
+        /// </summary>
+        private string ExportSvg() =>
+            ((Microsoft.JSInterop.DotNetObjectReference<IndexPage>)JSInterop.Invocations["setReference"].Single().Arguments[0]).Value.ExportSVG();
+
+        [Fact]
+        public void ExportedSvgHoldsTheShapesAtTheBoardSize()
+        {
+            _cut.FindAll(".option .btn")[1].Click();
+            Draw("Circle", 100, 100, 130, 140);
+            Draw("Line", 0, 0, 30, 40);
+            var svg = ExportSvg();
+            Assert.StartsWith("<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"390\" height=\"850\">", svg);
+            Assert.Contains("<circle cx=\"100\" cy=\"100\" r=\"50\" fill=\"#eb3c36\" stroke=\"none\" stroke-width=\"2\" />" +
+                "<polyline points=\"0,0 30,40\" fill=\"none\" stroke=\"#010101\" stroke-width=\"2\" /></svg>", svg);
+        }
+
+        [Fact]
+        public void ExportedArcAndEllipseFollowCanvasGeometry()
+        {
+            Draw("Arc", 100, 50, 130, 80);
+            Draw("Ellipse", 100, 100, 130, 140);
+            _cut.FindAll(".element")[0].Click();
+            _cut.Find("input[placeholder='半径']").Change("10");
+            _cut.FindAll(".element")[1].Click();
+            _cut.Find("input[placeholder='角度']").Change("0");
+            _cut.Find("input[placeholder='结束角度']").Change("3.1415927");
+            var svg = ExportSvg();
+            Assert.Contains("<path d=\"M 100 50 L 120 50 A 10 10 0 0 1 130 60\"", svg);
+            Assert.Contains("<path d=\"M 130 100 A 30 40 0 0 1 100 140 A 30 40 0 0 1 70 100\"", svg);
+        }
+
         [Fact]
         public void BoardSizeAndImageFormsReachTheBoard()
         {

@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using paths.Models;
 using Path = paths.Models.Path;
+using static System.FormattableString;
 
 namespace paths.Pages
 {
@@ -552,8 +553,69 @@ namespace paths.Pages
             await JS.InvokeVoidAsync("render", _paths);
         }
 
-        private void ExportSVG()
+        /// <summary>
+        /// 导出SVG，由脚本调用，按列表顺序返回画板上的图形
+        /// </summary>
+        /// <returns></returns>
+        [JSInvokable("ExportSVG")]
+        public string ExportSVG()
         {
+            var shapes = _paths.Where(p => p.Points.Count > (p.PathType == DrawType.Arc ? 2 : 0)).Select(p =>
+            {
+                var first = p.Points[0];
+                // 直线和画笔不围成区域，只描边
+                var paint = p.PathType == DrawType.Line || p.PathType == DrawType.Pen
+                    ? $"fill=\"none\" stroke=\"{p.StrokeColor}\""
+                    : $"fill=\"{p.FillColor}\" stroke=\"{(p.RenderType == RenderType.StrokeAndFill ? p.StrokeColor : "none")}\"";
+                var shape = p.PathType switch
+                {
+                    DrawType.Arc => $"<path d=\"{ArcData(p)}\"",
+                    DrawType.Circle => Invariant($"<circle cx=\"{first.X}\" cy=\"{first.Y}\" r=\"{p.Radius}\""),
+                    DrawType.Ellipse => $"<path d=\"{EllipseData(p)}\"",
+                    DrawType.Rectangle => Invariant($"<rect x=\"{first.X}\" y=\"{first.Y}\" width=\"{p.Width}\" height=\"{p.Height}\""),
+                    _ => $"<polyline points=\"{string.Join(" ", p.Points.Select(x => Invariant($"{x.X},{x.Y}")))}\""
+                };
+                return $"{shape} {paint} stroke-width=\"2\" />";
+            });
+            return $"<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"{width}\" height=\"{height}\">{string.Concat(shapes)}</svg>";
+        }
+
+        /// <summary>
+        /// 与 canvas arcTo 相同：从点0直线到第一个切点，再以半径画圆弧到第二个切点
+        /// </summary>
+        private static string ArcData(Path p)
+        {
+            var (p0, p1, p2) = (p.Points[0], p.Points[1], p.Points[2]);
+            var (ax, ay, bx, by) = (p0.X - p1.X, p0.Y - p1.Y, p2.X - p1.X, p2.Y - p1.Y);
+            var cross = ax * by - ay * bx;
+            // 三点共线或半径为 0 时只画到点1
+            if (cross == 0 || p.Radius == 0)
+            {
+                return Invariant($"M {p0.X} {p0.Y} L {p1.X} {p1.Y}");
+            }
+
+            var (la, lb) = (Math.Sqrt(ax * ax + ay * ay), Math.Sqrt(bx * bx + by * by));
+            var cos = (ax * bx + ay * by) / (la * lb);
+            // 切点到点1的距离 r / tan(夹角 / 2)
+            var d = p.Radius * Math.Sqrt((1 + cos) / (1 - cos));
+            return Invariant($"M {p0.X} {p0.Y} L {p1.X + ax / la * d:0.##} {p1.Y + ay / la * d:0.##} A {p.Radius} {p.Radius} 0 0 {(cross < 0 ? 1 : 0)} {p1.X + bx / lb * d:0.##} {p1.Y + by / lb * d:0.##}");
+        }
+
+        /// <summary>
+        /// 与 canvas ellipse 相同的旋转和起止角度，分成两段圆弧
+        /// </summary>
+        private static string EllipseData(Path p)
+        {
+            var turn = p.AntiClockWise ? p.StartAngle - p.EndAngle : p.EndAngle - p.StartAngle;
+            var sweep = turn >= 2 * Math.PI ? 2 * Math.PI : (turn % (2 * Math.PI) + 2 * Math.PI) % (2 * Math.PI);
+            var points = new[] { 0, 1, 2 }.Select(k =>
+            {
+                var angle = p.StartAngle + (p.AntiClockWise ? -1 : 1) * sweep * k / 2;
+                var (x, y) = (p.RadiusX * Math.Cos(angle), p.RadiusY * Math.Sin(angle));
+                return Invariant($"{p.Points[0].X + x * Math.Cos(p.Rotation) - y * Math.Sin(p.Rotation):0.##} {p.Points[0].Y + x * Math.Sin(p.Rotation) + y * Math.Cos(p.Rotation):0.##}");
+            }).ToList();
+            var arc = Invariant($" A {p.RadiusX} {p.RadiusY} {p.Rotation * 180 / Math.PI:0.##} 0 {(p.AntiClockWise ? 0 : 1)} ");
+            return $"M {points[0]}{arc}{points[1]}{arc}{points[2]}";
         }
 
         #endregion

@@ -245,7 +245,7 @@ namespace paths.Shared
             builder.AddAttribute(52, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, BoardSizeClick));
             builder.AddContent(53, "画布大小");
             builder.CloseElement();
-            builder.AddMarkupContent(54, "<div class=\"top-row-link\">导出SVG</div>");
+            builder.AddMarkupContent(54, "<div class=\"top-row-link\" onclick=\"exportSVG()\">导出SVG</div>");
             builder.CloseElement();
 
             builder.OpenElement(55, "article");

@@ -17,6 +17,18 @@ window.addEventListener('resize', function () {
 });
 
 /**
+ * 导出SVG：由 Index 生成文本，下载为 paths.svg
+ */
+async function exportSVG() {
+    var svg = await reference.invokeMethodAsync('ExportSVG');
+    var link = document.createElement('a');
+    link.href = URL.createObjectURL(new Blob([svg], { type: 'image/svg+xml' }));
+    link.download = 'paths.svg';
+    link.click();
+    URL.revokeObjectURL(link.href);
+}
+
+/**
  * 放置画板的区域（id 为 content 的 article）的大小，整像素
  */
 function getSize() {
