@@ -8,7 +8,7 @@ using static System.FormattableString;
 namespace paths.Pages
 {
     [Route("/")]
-    public partial class Index
+    public partial class Index : IDisposable
     {
         private int _height;
         private int _boardX;
@@ -17,6 +17,7 @@ namespace paths.Pages
         private double _startY;
         private bool _isDragging;
         private bool _isMoving;
+        private DotNetObjectReference<Index> dotReferce;
 
         /// <summary>
         /// 宽
@@ -86,13 +87,18 @@ namespace paths.Pages
             if (firstRender)
             {
                 // The reference lets script call back into this component, as with Initial.
-                var dotReferce = DotNetObjectReference.Create(this);
+                dotReferce = DotNetObjectReference.Create(this);
                 JS.InvokeVoidAsync("setReference", dotReferce);
                 Initial();
             }
 
             return base.OnAfterRenderAsync(firstRender);
         }
+
+        /// <summary>
+        /// 离开页面时释放交给脚本的引用
+        /// </summary>
+        public void Dispose() => dotReferce?.Dispose();
 
         /// <summary>
         /// 移动
