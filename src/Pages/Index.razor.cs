@@ -10,14 +10,14 @@ namespace paths.Pages
     [Route("/")]
     public partial class Index : IDisposable
     {
-        private int _height;
+        private int _windowHeight;
         private int _boardX;
         private int _boardY;
         private double _startX;
         private double _startY;
         private bool _isDragging;
         private bool _isMoving;
-        private DotNetObjectReference<Index> dotReferce;
+        private DotNetObjectReference<Index> dotReference;
 
         /// <summary>
         /// 宽
@@ -87,8 +87,8 @@ namespace paths.Pages
             if (firstRender)
             {
                 // The reference lets script call back into this component, as with Initial.
-                dotReferce = DotNetObjectReference.Create(this);
-                JS.InvokeVoidAsync("setReference", dotReferce);
+                dotReference = DotNetObjectReference.Create(this);
+                JS.InvokeVoidAsync("setReference", dotReference);
                 Initial();
             }
 
@@ -98,7 +98,7 @@ namespace paths.Pages
         /// <summary>
         /// 离开页面时释放交给脚本的引用
         /// </summary>
-        public void Dispose() => dotReferce?.Dispose();
+        public void Dispose() => dotReference?.Dispose();
 
         /// <summary>
         /// 移动
@@ -118,15 +118,15 @@ namespace paths.Pages
             if (_isMoving)
             {
                 // 定义一个移动模式，查看是否在图形上，如果是，则进行图形内的移动
-                var ve = _paths.Where(x => x.IsActive).FirstOrDefault();
+                var active = _paths.Where(x => x.IsActive).FirstOrDefault();
                 // The active shape's boundary box is hit-tested with strict comparisons, so a
                 // pointer exactly on an edge is treated as outside and falls through to drawing;
                 // OnPointerDown uses the same test, and the two must stay in step.
-                if (null != ve && ve.BoundaryX < e.OffsetX && ve.BoundaryX + ve.BoundaryWidth > e.OffsetX && ve.BoundaryY < e.OffsetY &&
-                    ve.BoundaryY + ve.BoundaryHeight > e.OffsetY)
+                if (null != active && active.BoundaryX < e.OffsetX && active.BoundaryX + active.BoundaryWidth > e.OffsetX && active.BoundaryY < e.OffsetY &&
+                    active.BoundaryY + active.BoundaryHeight > e.OffsetY)
                 {
                     // 移动图像
-                    if (ve.Points.Count <= 0)
+                    if (active.Points.Count <= 0)
                     {
                         return;
                     }
@@ -134,31 +134,31 @@ namespace paths.Pages
                     // Point 0 is shifted below for every type, so each branch here moves only the
                     // remaining points; an arc keeps three points, a pen stroke any number, a line
                     // two.
-                    if (ve.PathType == DrawType.Arc)
+                    if (active.PathType == DrawType.Arc)
                     {
-                        ve.Points[1].X += (float)(e.OffsetX - _startX);
-                        ve.Points[1].Y += (float)(e.OffsetY - _startY);
-                        ve.Points[2].X += (float)(e.OffsetX - _startX);
-                        ve.Points[2].Y += (float)(e.OffsetY - _startY);
+                        active.Points[1].X += (float)(e.OffsetX - _startX);
+                        active.Points[1].Y += (float)(e.OffsetY - _startY);
+                        active.Points[2].X += (float)(e.OffsetX - _startX);
+                        active.Points[2].Y += (float)(e.OffsetY - _startY);
                     }
-                    else if (ve.PathType == DrawType.Pen)
+                    else if (active.PathType == DrawType.Pen)
                     {
-                        for (var i = 1; i < ve.Points.Count; i++)
+                        for (var i = 1; i < active.Points.Count; i++)
                         {
-                            ve.Points[i].X += (float)(e.OffsetX - _startX);
-                            ve.Points[i].Y += (float)(e.OffsetY - _startY);
+                            active.Points[i].X += (float)(e.OffsetX - _startX);
+                            active.Points[i].Y += (float)(e.OffsetY - _startY);
                         }
                     }
-                    else if (ve.PathType == DrawType.Line)
+                    else if (active.PathType == DrawType.Line)
                     {
-                        ve.Points[1].X += (float)(e.OffsetX - _startX);
-                        ve.Points[1].Y += (float)(e.OffsetY - _startY);
+                        active.Points[1].X += (float)(e.OffsetX - _startX);
+                        active.Points[1].Y += (float)(e.OffsetY - _startY);
                     }
 
-                    ve.Points[0].X += (float)(e.OffsetX - _startX);
-                    ve.Points[0].Y += (float)(e.OffsetY - _startY);
-                    ve.BoundaryX += (float)(e.OffsetX - _startX);
-                    ve.BoundaryY += (float)(e.OffsetY - _startY);
+                    active.Points[0].X += (float)(e.OffsetX - _startX);
+                    active.Points[0].Y += (float)(e.OffsetY - _startY);
+                    active.BoundaryX += (float)(e.OffsetX - _startX);
+                    active.BoundaryY += (float)(e.OffsetY - _startY);
                     // Resetting the start to the current position makes each move apply only the
                     // delta since the previous event; without it the offset would accumulate and
                     // the shape would accelerate away.
@@ -425,7 +425,7 @@ namespace paths.Pages
             // The board is centred in the window; a window 1000 wide with a 390 wide board gives a
             // left offset of 305. Integer division drops the half pixel.
             var rect = await JS.InvokeAsync<Rect>("getSize");
-            _height = rect.Height; // 初始化视窗大小
+            _windowHeight = rect.Height; // 初始化视窗大小
             _boardX = (rect.Width - width) / 2; // 让画板居中
             _boardY = (rect.Height - height) / 2; // 让画板居中
             // This runs after an await outside Blazor's own event handling, so a re-render must be
