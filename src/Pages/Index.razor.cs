@@ -162,8 +162,8 @@ namespace paths.Pages
                     // Resetting the start to the current position makes each move apply only the
                     // delta since the previous event; without it the offset would accumulate and
                     // the shape would accelerate away.
-                    _startX = (float)e.OffsetX;
-                    _startY = (float)e.OffsetY;
+                    _startX = e.OffsetX;
+                    _startY = e.OffsetY;
 
                     await JS.InvokeVoidAsync("render", _paths);
                 }
@@ -191,12 +191,11 @@ namespace paths.Pages
                             {
                                 currPath.Points[1].X = (float)e.OffsetX;
                                 // Point 1 keeps its own Y, so only its X follows the pointer.
-                                currPath.Points[1].Y = (float)currPath.Points[1].Y;
                                 currPath.Points.Add(new Models.Point() { X = (float)e.OffsetX, Y = (float)e.OffsetY });
                             }
                             else if (currPath.Points.Count == 1)
                             {
-                                currPath.Points.Add(new Models.Point() { X = (float)e.OffsetX, Y = (float)currPath.Points[0].Y });
+                                currPath.Points.Add(new Models.Point() { X = (float)e.OffsetX, Y = currPath.Points[0].Y });
                                 currPath.Points.Add(new Models.Point() { X = (float)e.OffsetX, Y = (float)e.OffsetY });
                             }
                             else if (currPath.Points.Count == 3)
