@@ -34,7 +34,7 @@ namespace paths.Shared
         /// <summary>
         /// Pointer X offset recorded at mouse down, used as the origin for the drag distance.
         /// </summary>
-        private double _beginAlpha = 0;
+        private double _beginX = 0;
         private bool _colorShow = false;
         private double _pickerX = 0;
         private double _pickerY = 0;
@@ -104,7 +104,7 @@ namespace paths.Shared
         {
             // Records where the drag started and arms OnMouseMove. Moves are ignored until this
             // runs.
-            _beginAlpha = e.OffsetX;
+            _beginX = e.OffsetX;
             _keydown = true;
         }
         private void OnMouseUp(MouseEventArgs e)
@@ -124,7 +124,7 @@ namespace paths.Shared
             if (!_keydown) return;
             // Adds the horizontal distance from the press point. The two checks below clamp the
             // result to 0..100, so the slider value and the byte in GetAlphaColor stay in range.
-            _alpha += (int)(e.OffsetX - _beginAlpha);
+            _alpha += (int)(e.OffsetX - _beginX);
             if (_alpha > 100)
             {
                 _alpha = 100;
